@@ -1,5 +1,5 @@
 using System;
-using com.beltelor.TLPLib.concurrent;
+using com.beltelor.TLPLib.Concurrent;
 using com.beltelor.TLPLib.Data;
 using com.beltelor.TLPLib.Functional;
 using JetBrains.Annotations;

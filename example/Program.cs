@@ -1,0 +1,15 @@
+using System;
+using System.Linq;
+
+public static class Program {
+  public static int Main(string[] args) {
+    var rest = args.Skip(1).ToArray();
+    switch (args.FirstOrDefault()) {
+      case "coloring": ColoringScene.main(rest); return 0;
+      case "minigames": MiniGamesScene.main(); return 0;
+      default:
+        Console.WriteLine("usage: SCENE [ARGS]; scenes: coloring [IMAGES...], minigames");
+        return 1;
+    }
+  }
+}

@@ -1,0 +1,3 @@
+namespace Assets.Code.Components {}
+namespace Assets.Code.Screens.audio {}
+namespace UI {}

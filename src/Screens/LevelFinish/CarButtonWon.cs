@@ -1,0 +1,5 @@
+using UnityEngine;
+
+namespace Assets.Code.Screens.LevelFinish {
+  public class CarButtonWon : MonoBehaviour {}
+}
