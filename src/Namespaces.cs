@@ -1,3 +1,10 @@
 namespace Assets.Code.Components {}
 namespace Assets.Code.Screens.audio {}
 namespace UI {}
+namespace Assets.Code.Endless {}
+namespace Assets.Code.Fuel {}
+namespace Assets.Code.GamePlugins {}
+namespace Assets.Code.Models.WorldModel {}
+namespace Assets.Code.Popups.Model {}
+namespace Assets.Code.Shark {}
+namespace Assets.MiniScripts.CodeEvents {}

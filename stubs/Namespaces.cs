@@ -2,3 +2,7 @@
 namespace com.beltelor.TLPGame.Extensions {}
 namespace com.beltelor.TLPLib.Tween {}
 namespace Rackspace.Collections.Immutable {}
+namespace AppodealAds.Unity.Api {}
+namespace com.beltelor.TLPLib.Collection {}
+namespace com.beltelor.TLPLib.Collection.Mut {}
+namespace com.beltelor.TLPLib.Optional {}

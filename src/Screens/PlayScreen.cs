@@ -43,6 +43,8 @@ using com.beltelor.TLPLib.Utilities;
 
 using DG.Tweening;
 
+using JetBrains.Annotations;
+
 using Smooth.Pools;
 
 using UnityEngine;
@@ -194,7 +196,7 @@ namespace Assets.Code.Screens
         private readonly Option<BaseCarWithWheels> baseCarWithWheels = Option<BaseCarWithWheels>.None;
 
         bool autoMovementOn, paused;
-        readonly IObserver<ScreenEvent> eventStream;
+        readonly com.beltelor.TLPLib.Reactive.IObserver<ScreenEvent> eventStream;
         readonly Subject<LevelCompletedData> _finished = new Subject<LevelCompletedData>();
         public Observable<LevelCompletedData> finished { get { return _finished; } }
 
@@ -236,7 +238,7 @@ namespace Assets.Code.Screens
         public LevelInit(
           Init backing, BaseCar carPrefab,
           Option<Tpl<CarBinding, CarSprites>> carSprites, WorldBinding world, string label,
-          LevelId levelId, IRxVal<bool> moveGUIUp, IObserver<ScreenEvent> eventStream,
+          LevelId levelId, IRxVal<bool> moveGUIUp, com.beltelor.TLPLib.Reactive.IObserver<ScreenEvent> eventStream,
           Option<BlockLevelData> levelLoadData
         ) : base(backing) {
           nameSuffix = label;

@@ -130,6 +130,7 @@ namespace DG.Tweening {
     public static T SetLoops<T>(this T t, int loops, LoopType type = LoopType.Restart) where T : Tween { t.loops = loops; t.loopType = type; return t; }
     public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
     public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
+    public static Tweener SetEase(this TweenerCore<Vector3> t, Ease ease) { t.ease = ease; return t; }
     public static T SetUpdate<T>(this T t, UpdateType type) where T : Tween => t;
     public static T SetAutoKill<T>(this T t, bool autoKill) where T : Tween { t.autoKill = autoKill; return t; }
     public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }

@@ -54,6 +54,7 @@ namespace com.beltelor.TLPLib.Reactive {
   public class RxRef<A> : Observable<A>, IRxRef<A> {
     A _value;
     public RxRef(A value) => _value = value;
+    public IRxVal<A> asVal => this;
     public A value {
       get => _value;
       set { if (EqualityComparer<A>.Default.Equals(_value, value)) return; _value = value; submit(value); }

@@ -58,11 +58,17 @@ namespace UnityEngine.UI {
 namespace UnityEngine.EventSystems {
   public class PointerEventData {}
   public interface IPointerClickHandler { void OnPointerClick(PointerEventData eventData); }
+  public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }
+  public interface IPointerUpHandler { void OnPointerUp(PointerEventData eventData); }
   public static class EventSystem {
     public static void click(GameObject go) {
       if (!go.activeInHierarchy) return;
       foreach (var h in go.GetComponents<IPointerClickHandler>().Where(h => !(h is Behaviour b) || b.enabled).ToArray())
         h.OnPointerClick(new PointerEventData());
+    }
+    public static void press(GameObject go, bool down) {
+      if (down) foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(new PointerEventData());
+      else foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(new PointerEventData());
     }
   }
 }

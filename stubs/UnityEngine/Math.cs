@@ -53,6 +53,12 @@ namespace UnityEngine {
     public static Quaternion Euler(float x, float y, float z) => Euler(new Vector3(x, y, z));
   }
 
+  public class AnimationCurve {
+    float t0, v0, t1, v1;
+    public static AnimationCurve Linear(float t0, float v0, float t1, float v1) => new AnimationCurve { t0 = t0, v0 = v0, t1 = t1, v1 = v1 };
+    public float Evaluate(float t) => Mathf.Lerp(v0, v1, (t - t0) / (t1 - t0));
+  }
+
   public static class Mathf {
     public static float Clamp(float v, float min, float max) => Math.Clamp(v, min, max);
     public static float Clamp01(float v) => Math.Clamp(v, 0, 1);

@@ -66,6 +66,7 @@ namespace UnityEngine {
   public static class Input {
     public static readonly HashSet<KeyCode> keysDown = new();
     public static readonly HashSet<int> mouseButtons = new();
+    public static Vector3 acceleration { get; set; }
     public static bool GetKeyDown(KeyCode k) => keysDown.Contains(k);
     public static bool GetMouseButton(int b) => mouseButtons.Contains(b);
   }

@@ -5,4 +5,7 @@ namespace Assets.Code.Screens.Events {
     public readonly DefaultScreen screen;
     public ScreenEventChangeToScreen(DefaultScreen screen) => this.screen = screen;
   }
+
+  public class ScreenEventRestartClicked : ScreenEvent { public static readonly ScreenEventRestartClicked instance = new ScreenEventRestartClicked(); }
+  public class ScreenEventHomeClicked : ScreenEvent { public static readonly ScreenEventHomeClicked instance = new ScreenEventHomeClicked(); }
 }

@@ -1,0 +1,3 @@
+namespace Assets.Code.Cars.events {
+  public interface IOnCarRevive { void onRevive(); }
+}

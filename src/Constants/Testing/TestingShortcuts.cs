@@ -1,0 +1,3 @@
+namespace Assets.Code.Constants.Testing {
+  public static class TestingShortcuts { public static bool enabled; }
+}
