@@ -7,8 +7,9 @@ public static class Program {
     switch (args.FirstOrDefault()) {
       case "coloring": ColoringScene.main(rest); return 0;
       case "minigames": MiniGamesScene.main(); return 0;
+      case "finish": FinishScene.main(rest); return 0;
       default:
-        Console.WriteLine("usage: SCENE [ARGS]; scenes: coloring [IMAGES...], minigames");
+        Console.WriteLine("usage: SCENE [ARGS]; scenes: coloring [IMAGES...], minigames, finish [COINS] [CLICKS...] [PLACE]");
         return 1;
     }
   }

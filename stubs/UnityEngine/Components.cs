@@ -60,7 +60,7 @@ namespace UnityEngine.EventSystems {
   public interface IPointerClickHandler { void OnPointerClick(PointerEventData eventData); }
   public static class EventSystem {
     public static void click(GameObject go) {
-      if (!go.activeInHierarchy) return;
+      if (!go || !go.activeInHierarchy) return;
       foreach (var h in go.GetComponents<IPointerClickHandler>().Where(h => !(h is Behaviour b) || b.enabled).ToArray())
         h.OnPointerClick(new PointerEventData());
     }
