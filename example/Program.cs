@@ -8,8 +8,9 @@ public static class Program {
       case "coloring": ColoringScene.main(rest); return 0;
       case "minigames": MiniGamesScene.main(); return 0;
       case "finish": FinishScene.main(rest); return 0;
+      case "purchases": PurchasesScene.main(rest); return 0;
       default:
-        Console.WriteLine("usage: SCENE [ARGS]; scenes: coloring [IMAGES...], minigames, finish [COINS] [CLICKS...] [PLACE]");
+        Console.WriteLine("usage: SCENE [ARGS]; scenes: coloring [IMAGES...], minigames, finish [COINS] [CLICKS...] [PLACE], purchases [STEPS...]");
         return 1;
     }
   }

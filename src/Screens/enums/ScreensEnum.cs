@@ -1,3 +1,3 @@
 namespace Assets.Code.Screens.enums {
-  public enum ScreensEnum { Play, MiniGameColoringBook, MiniGameColoring, CarUnlock }
+  public enum ScreensEnum { Play, MiniGameColoringBook, MiniGameColoring, CarUnlock, WorldSelect, WorldUnlock, CarSelect, NoAds, ParentalGate }
 }
