@@ -22,7 +22,8 @@ namespace UnityEngine {
   }
 
   public static class Time {
-    public static float time { get; private set; }
+    static double t;
+    public static float time => (float) t;
     public static float deltaTime { get; private set; }
     public static float fixedDeltaTime => deltaTime;
     public static float unscaledDeltaTime { get; private set; }
@@ -30,7 +31,7 @@ namespace UnityEngine {
     public static int frameCount { get; private set; }
     public static float timeScale { get; set; } = 1;
     internal static void advance(float dt) {
-      unscaledDeltaTime = dt; deltaTime = dt * timeScale; time += deltaTime;
+      unscaledDeltaTime = dt; deltaTime = dt * timeScale; t += deltaTime;
       realtimeSinceStartup += dt; frameCount++;
     }
   }
