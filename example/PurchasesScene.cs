@@ -65,7 +65,7 @@ public class PurchasesScene {
       var d = Host.go("Dialog", active: false);
       dialog = Host.add<ModalDialog>(d, ("_message", text("message", d)), ("_buttonText", text("button", d)), ("_button", button("close", d)));
       worldBindings = new[] { ("Forest", true), ("Desert", false), ("Arctic", false) }.map(w => Host.add<WorldBinding>(Host.go(w.Item1),
-        ("_free", w.Item2), ("_iapData", new IAP($"world_{w.Item1.ToLower()}", IAP.Type.NonConsumable))));
+        ("free", w.Item2), ("iapData", new IAP($"world_{w.Item1.ToLower()}", IAP.Type.NonConsumable))));
       root.SetActive(true);
     });
     SceneManager.LoadScene("Menu");

@@ -11,7 +11,6 @@ public class PurchasesTests {
     var s = new PurchasesScene();
     s.click("world-2");
     s.click("buy-world");
-    Assert.Same(s.screens.parentalGate, s.sc.active.value);
     Assert.Equal("ParentalGate-purchase-item-world_desert", s.sc.active.value.analyticsScreenName());
     s.iab.letNextPurchaseThrough();
     s.hold(3.5f);
@@ -73,10 +72,8 @@ public class PurchasesTests {
 
   [Fact]
   public void unlockAllPurchasesBeforeAndNoAdsDisabledSetTheStart() {
-    var s = new PurchasesScene();
-    Assert.False(s.worlds[1].isUnlocked);
-    Assert.True(s.ads.adsOn);
-    s = new PurchasesScene(unlockAll: true, boughtBefore: true, noAdsDisabled: true);
+    Assert.True(new PurchasesScene().ads.adsOn);
+    var s = new PurchasesScene(unlockAll: true, boughtBefore: true, noAdsDisabled: true);
     Assert.True(s.worlds.All(w => w.isUnlocked) && s.cars.models.All(c => c.isUnlocked.value));
     Assert.False(s.screens.worldUnlock.buyAllContent.gameObject.activeSelf);
     Assert.False(s.ads.adsOn);

@@ -3,9 +3,7 @@ using UnityEngine;
 
 namespace Assets.Code.Screens.Bindings {
   public class WorldBinding : MonoBehaviour {
-    [SerializeField] bool _free;
-    [SerializeField] IAP _iapData;
-    public bool free => _free;
-    public IAP iapData => _iapData;
+    public bool free;
+    public IAP iapData;
   }
 }
