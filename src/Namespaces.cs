@@ -1,6 +1,8 @@
 namespace Assets.Code.Components {}
 namespace Assets.Code.Screens.audio {}
 namespace UI {}
+namespace Assets.Code.Screens.Forwarded {}
+namespace Assets.Code.UI {}
 namespace Assets.Code.Endless {}
 namespace Assets.Code.Fuel {}
 namespace Assets.Code.GamePlugins {}

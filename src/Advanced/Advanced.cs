@@ -6,16 +6,15 @@ using com.beltelor.TLPLib.unity_serialization;
 using UnityEngine;
 
 namespace Assets.Code.Advanced {
-  // Plain advanced car: no tricks are detected; it notes when it starts driving and its top speed while playing.
+  // Plain advanced car: no tricks are detected; it notes its top speed while playing.
   public class AdvancedCar : BaseCarWithWheels {
     IRxVal<PlayScreen.PlayState> playState;
     float topSpeed;
-    public bool startedDriving { get; private set; }
+    public bool startedDriving => topSpeed > 0;
     public void initAdvanced(IRxVal<PlayScreen.PlayState> playState) => this.playState = playState;
 
     public override void updatePhysics(DriveMode mode, float tilt) {
       base.updatePhysics(mode, tilt);
-      startedDriving |= mode != DriveMode.Nothing;
       if (playState?.value == PlayScreen.PlayState.PLAYING) topSpeed = Math.Max(topSpeed, body.velocity.magnitude);
     }
 

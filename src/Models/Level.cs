@@ -16,10 +16,10 @@ namespace Assets.Code.Models {
     public bool useFinishDelay, playLevelFinishSound = true;
     public float finishDelaySeconds = 1, bottomLineY;
     public Transform[] revivePoints = {};
-    public UnityOption<CameraBoundaries> cameraTracker = new UnityOption<CameraBoundaries>();
+    public UnityOption<CameraBoundaries> cameraTracker = new();
 
     public Option<ImmutableArray<Vector2>> getRevivePoints =>
-      revivePoints.Length == 0 ? F.none<ImmutableArray<Vector2>>() : revivePoints.Select(t => (Vector2) t.position).ToImmutableArray().some();
+      revivePoints.Length == 0 ? default : revivePoints.Select(t => (Vector2) t.position).ToImmutableArray().some();
   }
 
   public readonly record struct LevelId(int world, int level);

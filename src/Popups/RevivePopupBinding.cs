@@ -22,26 +22,21 @@ namespace Assets.Code.Popups {
       public void setActive(bool active) => binding.gameObject.SetActive(active);
 
       public Option<Future<bool>> showPopup() {
-        if (shown.isSome) return F.none<Future<bool>>();
-        var p = new Promise<bool>();
-        shown = p.some();
+        if (shown.isSome) return default;
+        shown = new Promise<bool>().some();
         setActive(true);
-        return p.future.some();
+        return shown.get.future.some();
       }
 
       void answer(bool revived) {
         foreach (var p in shown) {
-          shown = F.none<Promise<bool>>();
+          shown = default;
           setActive(false);
           p.complete(revived);
         }
       }
 
-      public bool handleBack() {
-        var wasShown = shown.isSome;
-        answer(false);
-        return wasShown;
-      }
+      public bool handleBack() { var wasShown = shown.isSome; answer(false); return wasShown; }
     }
   }
 }

@@ -4,8 +4,7 @@ using com.beltelor.TLPLib.Reactive;
 using UnityEngine;
 
 namespace Assets.Code.Screens {
-  [Serializable]
-  public class ScreenDirtData {
+  [Serializable] public class ScreenDirtData {
     public GameObject dirt;
 
     public class Init : IDisposable {

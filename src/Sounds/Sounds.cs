@@ -19,14 +19,9 @@ namespace Assets.Code.Sounds {
     }
   }
 
-  public static class SoundInfoExts {
-    public static void playIfSet(this SoundInfo sound) { if (sound) sound.play(); }
-  }
+  public static class SoundInfoExts { public static void playIfSet(this SoundInfo sound) { if (sound) sound.play(); } }
 
-  public class ContinuousSoundInfo : ScriptableObject {
-    public AudioClip clip;
-    public float volume = 1;
-
+  public class ContinuousSoundInfo : SoundInfo {
     public static float calculateVolume(Vector3 position, AnimationCurve curve, float maxDistance) =>
       PlayScreen.carInstance.fold(1f, car => curve.Evaluate((car.body.transform.position - position).magnitude / maxDistance));
   }
@@ -51,10 +46,7 @@ namespace Assets.Code.Sounds {
   // Plain car audio: its source plays while the car drives; no engine sound mixing.
   public class CarCustomAudio : MonoBehaviour {
     public AudioSource source;
-    public void fixedUpdate(bool driving) {
-      if (!driving) source.Stop();
-      else if (!source.isPlaying) source.Play();
-    }
+    public void fixedUpdate(bool driving) { if (!driving) source.Stop(); else if (!source.isPlaying) source.Play(); }
   }
 
   [Serializable] public class SpriteSound<A> { public Sprite sprite; public A sound; }

@@ -10,17 +10,10 @@ namespace Assets.Code.Utils {
     Vector3 from;
     float duration, elapsed;
 
-    public void chase(Either<Transform, Vector3> to, float duration, float zoom) {
-      target = () => to.leftValue.fold(() => to.rightValue.get, t => t.position).withZ(zoom);
-      start(State.CHASING, duration);
-    }
-
-    public void resetChase(float duration, Vector3 from) {
-      this.from = from;
-      start(State.RESETTING, duration);
-    }
-
-    void start(State s, float d) { state = s; duration = d; elapsed = 0; }
+    public void chase(Either<Transform, Vector3> to, float duration, float zoom) =>
+      start(State.CHASING, duration, () => to.leftValue.fold(() => to.rightValue.get, t => t.position).withZ(zoom));
+    public void resetChase(float duration, Vector3 from) { this.from = from; start(State.RESETTING, duration, null); }
+    void start(State s, float d, Fn<Vector3> t) { state = s; duration = d; elapsed = 0; target = t; }
 
     public Vector3 getCameraPos(Vector3 current, Vector3 follow, float dt) {
       elapsed += dt;
@@ -31,11 +24,7 @@ namespace Assets.Code.Utils {
     }
   }
 
-  public readonly struct CameraOffsetData {
-    public readonly Vector3 offset;
-    public readonly float duration;
-    public CameraOffsetData(Vector3 offset, float duration) { this.offset = offset; this.duration = duration; }
-  }
+  public readonly record struct CameraOffsetData(Vector3 offset, float duration);
 
   public static class MathUtils {
     public static float remap(float value, float from1, float to1, float from2, float to2) =>
@@ -43,12 +32,11 @@ namespace Assets.Code.Utils {
   }
 
   public static class SRScenes {
-    public sealed record SceneName(string name);
-    public static readonly SceneName Empty = new SceneName("Empty");
+    public static class Empty { public const string name = "Empty"; }
   }
 
   public static class WaterSplash {
-    public static ParticleSystem splashParticles { get; private set; }
+    public static ParticleSystem splashParticles;
     public static void initWorld(ParticleSystem particles) => splashParticles = particles;
   }
 }

@@ -62,13 +62,13 @@ namespace UnityEngine.EventSystems {
   public interface IPointerUpHandler { void OnPointerUp(PointerEventData eventData); }
   public static class EventSystem {
     public static void click(GameObject go) {
-      if (!go.activeInHierarchy) return;
+      if (!go || !go.activeInHierarchy) return;
       foreach (var h in go.GetComponents<IPointerClickHandler>().Where(h => !(h is Behaviour b) || b.enabled).ToArray())
         h.OnPointerClick(new PointerEventData());
     }
     public static void press(GameObject go, bool down) {
-      if (down) foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(new PointerEventData());
-      else foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(new PointerEventData());
+      if (down) foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(new());
+      else foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(new());
     }
   }
 }

@@ -54,9 +54,8 @@ namespace UnityEngine {
   }
 
   public class AnimationCurve {
-    float t0, v0, t1, v1;
-    public static AnimationCurve Linear(float t0, float v0, float t1, float v1) => new AnimationCurve { t0 = t0, v0 = v0, t1 = t1, v1 = v1 };
-    public float Evaluate(float t) => Mathf.Lerp(v0, v1, (t - t0) / (t1 - t0));
+    public float start = 1, end;
+    public float Evaluate(float t) => Mathf.Lerp(start, end, t);
   }
 
   public static class Mathf {

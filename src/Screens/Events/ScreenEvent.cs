@@ -6,6 +6,6 @@ namespace Assets.Code.Screens.Events {
     public ScreenEventChangeToScreen(DefaultScreen screen) => this.screen = screen;
   }
 
-  public class ScreenEventRestartClicked : ScreenEvent { public static readonly ScreenEventRestartClicked instance = new ScreenEventRestartClicked(); }
-  public class ScreenEventHomeClicked : ScreenEvent { public static readonly ScreenEventHomeClicked instance = new ScreenEventHomeClicked(); }
+  public class ScreenEventRestartClicked : ScreenEvent { public static readonly ScreenEventRestartClicked instance = new(); }
+  public class ScreenEventHomeClicked : ScreenEvent { public static readonly ScreenEventHomeClicked instance = new(); }
 }
