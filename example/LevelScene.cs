@@ -25,7 +25,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
-// A level or a block level, the play screen with its world and prefabs, and what the level loader does.
+// A level or block level, the play screen and its prefabs, and what the level loader does.
 public class LevelScene {
   static GameObject screenRoot;
   public Subject<ScreenEvent> events = new();
@@ -59,7 +59,7 @@ public class LevelScene {
     hit.name = "rock hit";
     SceneManager.register(scene("Level"), () => {
       var root = Host.go("Level");
-      lvl = Host.add<Level>(root, ("useFinishDelay", true), ("revivePoints", new[] { 0, 10, 20 }.map(x => at("Revive", root, x).transform)),
+      lvl = Host.add<Level>(root, ("revivePoints", new[] { 0, 10, 20 }.map(x => at("Revive", root, x).transform)),
         ("worldBindingLp", Host.add<WorldBindingLevelPart>(root, ("hitSoundData", new[] { new SpriteSound<SoundInfo> { sprite = rockSprite, sound = hit } }))));
       at("Start Position", root, 0);
       for (var i = 1; i <= coins; i++) thing($"Coin {i}", root, 5 * i, "coin");
@@ -155,7 +155,7 @@ public class LevelScene {
     } else if (mode == "restart" || mode == "home") {
       EventSystem.click(s.ui.pauseButton.gameObject);
       var panel = s.ui.GetComponentInChildren<PausePanelBinding>();
-      say($"pause: panel shown {panel.gameObject.activeSelf}, {l.pauseState.value}; click {mode}");
+      say($"pause: panel {panel.gameObject.activeSelf}, {l.pauseState.value}; {mode}");
       EventSystem.click((mode == "home" ? panel.home : panel.restart).gameObject);
     } else if (mode == "keys") {
       TestingShortcuts.enabled = true;
@@ -166,7 +166,7 @@ public class LevelScene {
       EventSystem.press(s.ui.goButton.gameObject, false);
       key(KeyCode.A);
       Engine.run(0.5f);
-      say($"Go up 0.5 s: speed {s.car.body.velocity.x:F1}");
+      say($"Go up: speed {s.car.body.velocity.x:F1}");
       s.car.SendMessage("OnCollisionEnter2D", new Collision2D { collider = GameObject.Find("Rock").GetComponent<Collider2D>(), relativeVelocity = new Vector2(10, 0) });
       say($"hit rock: sound {GameObject.Find("rock hit").GetComponent<AudioSource>().isPlaying}, ammo {++l.getCollectable(PlayScreen.Collectible.AMMO).value}");
       DConsole.instance.show();

@@ -12,7 +12,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
-using static Assets.Code.Screens.PlayScreen.PlayState;
 
 public class PlayScreenTests {
   [Fact]
@@ -24,7 +23,7 @@ public class PlayScreenTests {
     Assert.Equal((true, 2, 1), (d.won, d.coins, d.stars));
     Assert.Null(GameObject.Find("/Level/Coin 1"));
     Assert.Equal(3.5f, d.playTime, 0.05f);
-    Assert.Equal(40, d.distance, 0.5f);
+    Assert.Equal(35, d.distance, 0.5f);
     Assert.Equal(s.car.body.position.x, s.level.camera.transform.position.x, 2f);
   }
 
@@ -33,11 +32,11 @@ public class PlayScreenTests {
     var s = new LevelScene();
     s.drive(1.5f);
     s.fall(true);
-    Assert.Equal((new Vector2(20, 0), PLAYING, 1f), (s.car.body.position, s.level.playState.value, Time.timeScale));
+    Assert.Equal((new Vector2(20, 0), PlayScreen.PlayState.PLAYING, 1f), (s.car.body.position, s.level.playState.value, Time.timeScale));
     s.car.canRevive = false;
     s.car.lost = true;
     s.drive(0.1f);
-    Assert.Equal((false, LOST, false), (s.popup.gameObject.activeSelf, s.level.playState.value, s.result.get.won));
+    Assert.Equal((false, PlayScreen.PlayState.LOST, false), (s.popup.gameObject.activeSelf, s.level.playState.value, s.result.get.won));
   }
 
   [Fact]

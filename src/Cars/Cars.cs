@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.Audio;
 
 namespace Assets.Code.Cars {
-  // Plain car: no wheels or joints are simulated; the drive mode speeds the body up or down, tilt turns it.
+  // Plain car: no physics engine; the drive mode speeds the body up or down, tilt turns it.
   public class BaseCar : MonoBehaviour {
     public enum DriveMode : byte { Nothing, AccelerateForward }
     public Rigidbody2D body;

@@ -31,7 +31,5 @@ namespace Assets.Code.Models {
 
   public class AchievementStar : MonoBehaviour {}
 
-  public static class Settings {
-    public static readonly IRxRef<bool> soundsEnabled = RxRef.a(true);
-  }
+  public static class Settings { public static readonly IRxRef<bool> soundsEnabled = RxRef.a(true); }
 }

@@ -3,7 +3,7 @@ using Assets.Code.Screens;
 using UnityEngine;
 
 namespace Assets.Code.Sounds {
-  // Plain sounds: each play starts a new one-shot source; there is no mixing.
+  // Plain sounds: each play starts a new source; no mixing.
   public class SoundInfo : ScriptableObject {
     public AudioClip clip;
     public float volume = 1, delayBetweenSounds = .2f;
