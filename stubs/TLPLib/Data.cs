@@ -18,7 +18,6 @@ namespace com.beltelor.TLPLib.Data {
     public readonly int millis;
     public Duration(int millis) => this.millis = millis;
     public float seconds => millis / 1000f;
-    public static Duration fromSeconds(float s) => new Duration((int) (s * 1000));
     public static DateTime operator +(DateTime t, Duration d) => t.AddMilliseconds(d.millis);
   }
   public static class DurationExts {

@@ -77,7 +77,6 @@ namespace com.beltelor.TLPLib.Reactive {
       public B value => f(src.value);
     }
     public static IRxVal<B> map<A, B>(this IRxVal<A> rx, Fn<A, B> f) => new Mapped<A, B>(rx, f);
-    public static IRxVal<A> asVal<A>(this IRxRef<A> rx) => rx;
     public static IRxVal<bool> anyOf(IEnumerable<IRxVal<bool>> vals, bool searchFor) {
       var list = vals.ToList();
       var r = new RxRef<bool>(false);

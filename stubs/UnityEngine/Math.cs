@@ -50,7 +50,6 @@ namespace UnityEngine {
     public Vector3 eulerAngles;
     public static Quaternion identity => new Quaternion();
     public static Quaternion Euler(Vector3 e) => new Quaternion { eulerAngles = e };
-    public static Quaternion Euler(float x, float y, float z) => Euler(new Vector3(x, y, z));
   }
 
   public class AnimationCurve {

@@ -217,8 +217,6 @@ namespace UnityEngine {
     public Quaternion localRotation { get; set; } = Quaternion.identity;
     public Transform parent { get => _parent; set => SetParent(value); }
     public Transform root => _parent ? _parent.root : this;
-    public int childCount => children.Count;
-    public Transform GetChild(int i) => children[i];
     public Transform Find(string n) => children.FirstOrDefault(c => c.name == n);
     public Vector3 position {
       get => _parent ? _parent.position + localPosition : localPosition;

@@ -25,7 +25,6 @@ namespace UnityEngine {
     static double t;
     public static float time => (float) t;
     public static float deltaTime { get; private set; }
-    public static float fixedDeltaTime => deltaTime;
     public static float unscaledDeltaTime { get; private set; }
     public static float realtimeSinceStartup { get; private set; }
     public static int frameCount { get; private set; }
@@ -63,7 +62,7 @@ namespace UnityEngine {
     }
   }
 
-  public enum KeyCode { None, A, F, G, R, Escape }
+  public enum KeyCode { None, A, F, G, R }
   public static class Input {
     public static readonly HashSet<KeyCode> keysDown = new();
     public static readonly HashSet<int> mouseButtons = new();
@@ -82,12 +81,8 @@ namespace UnityEngine {
     static readonly Dictionary<string, object> values = new();
     public static bool HasKey(string k) => values.ContainsKey(k);
     public static void DeleteKey(string k) => values.Remove(k);
-    public static void DeleteAll() => values.Clear();
     public static string GetString(string k, string d = "") => values.TryGetValue(k, out var v) ? (string) v : d;
     public static void SetString(string k, string v) => values[k] = v;
-    public static int GetInt(string k, int d = 0) => values.TryGetValue(k, out var v) ? (int) v : d;
-    public static void SetInt(string k, int v) => values[k] = v;
-    public static void Save() {}
   }
 
   public class ScriptableObject : Object {
@@ -99,7 +94,6 @@ namespace UnityEngine {
     public RequireComponent(Type t) {}
   }
   public sealed class CreateAssetMenuAttribute : Attribute { public string menuName, fileName; }
-  public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string h) {} }
 }
 
 namespace UnityEngine.Serialization {
