@@ -70,6 +70,7 @@ public class FinishTests {
     Engine.run(0.1f);
     Assert.InRange(s.adButton.transform.eulerAngles.z, -5, -1);
     s.ad.changeShakeState(false);
+    Engine.run(1.5f);
     Assert.Equal(0, s.adButton.transform.eulerAngles.z, 3);
   }
 

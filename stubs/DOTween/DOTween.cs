@@ -42,7 +42,6 @@ namespace DG.Tweening {
     }
     internal void complete() {
       playing = false;
-      if (loops < 0) { goTo(delay + ((int) ((pos - delay) / duration) + 1) * duration - 1e-5f); return; }
       goTo(fullDuration);
       onComplete?.Invoke();
       if (autoKill) killed = true;
@@ -142,7 +141,7 @@ namespace DG.Tweening {
     public static T Play<T>(this T t) where T : Tween { if (!t.killed) t.playing = true; return t; }
     public static T Pause<T>(this T t) where T : Tween { t.playing = false; return t; }
     public static void Rewind(this Tween t) { t.playing = false; t.goTo(t.delay); t.pos = 0; }
-    public static void Complete(this Tween t) { if (!t.killed) t.complete(); }
+    public static void Complete(this Tween t) { if (!t.killed && t.loops >= 0) t.complete(); }
     public static void Kill(this Tween t, bool complete = false) { if (complete) t.Complete(); t.killed = true; t.playing = false; }
   }
 

@@ -65,7 +65,7 @@ namespace Assets.Code.Screens.LevelFinish {
 
             public void changeShakeState(bool enabled) {
                 if (enabled) shakeAnimation.Play();
-                else shakeAnimation.Complete();
+                else shakeAnimation.Rewind();
             }
         }
 
