@@ -28,7 +28,7 @@ using UnityEngine.UI;
 // three cars with the first of each free, and PurchasesInitPart on them; buttons are named after the steps.
 public class PurchasesScene {
   public readonly TLPIAB iab = new TLPIAB();
-  public readonly LORVARELAnalytics analytics = new LORVARELAnalytics();
+  public readonly TLPAnalytics analytics = new TLPAnalytics();
   public readonly TLPAds ads = new TLPAds();
   public readonly ScreenController sc = new ScreenController(new Subject<ScreenEvent>());
   public readonly IRxRef<WorldModel> selectedWorld = RxRef.a<WorldModel>(null);

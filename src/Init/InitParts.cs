@@ -13,7 +13,7 @@ using com.beltelor.TLPLib.Reactive;
 
 namespace Assets.Code.Init {
   public record PurchasesInitPartArgs(
-    ScreensInitPart screensInitPart, ScreensBinding.Init screens, LORVARELAnalytics analytics, ITLPIAB lorvarelIab,
+    ScreensInitPart screensInitPart, ScreensBinding.Init screens, TLPAnalytics analytics, ITLPIAB tlpIab,
     DialogFactory dialogFactory, Future<Unit> noAdsDisabled, IRxVal<bool> unlockedAll, IRxVal<bool> anythingEverPurchased,
     Future<TLPAds> adsF, ImmutableArray<WorldModel> wModels, ModelsInitPart.AllCars cModels, UIClickForwarder noAds,
     Act<bool> setSubscriptionActive, IAPs iaps

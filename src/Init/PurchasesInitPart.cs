@@ -29,8 +29,8 @@ namespace Assets.Code.Init {
     protected readonly PurchasesInitPartArgs args;
     protected ScreensInitPart screensInitPart { get { return args.screensInitPart; } }
     protected Screens.ScreensBinding.Init screens { get { return args.screens; } }
-    protected LORVARELAnalytics analytics { get { return args.analytics; } }
-    protected ITLPIAB lorvarelIab { get { return args.lorvarelIab; } }
+    protected TLPAnalytics analytics { get { return args.analytics; } }
+    protected ITLPIAB tlpIab { get { return args.tlpIab; } }
     protected DialogFactory dialogFactory { get { return args.dialogFactory; } }
     protected Future<Unit> noAdsDisabled { get { return args.noAdsDisabled; } }
     protected ScreenController sc { get { return screensInitPart.sc; } }
@@ -55,7 +55,7 @@ namespace Assets.Code.Init {
         screens.worldSelect.disableNoAds();
       });
 
-      lorvarelIab.billingSupported.onComplete(supportedOpt => {
+      tlpIab.billingSupported.onComplete(supportedOpt => {
         foreach (var supported in supportedOpt)
           onBillingSupported(supported, args.cModels, args.wModels, args.noAds);
       });
@@ -241,7 +241,7 @@ namespace Assets.Code.Init {
       cModels.models.All(c => c.isUnlocked.value);
 
     public static Future<bool> purchaseItem(
-      ScreenController sc, bool parentalGate, LORVARELAnalytics analytics, ITLPSupportedIAB iab, IAP iap, ScreensBinding.Init screens, DialogFactory factory, Action beforePurchase = null
+      ScreenController sc, bool parentalGate, TLPAnalytics analytics, ITLPSupportedIAB iab, IAP iap, ScreensBinding.Init screens, DialogFactory factory, Action beforePurchase = null
     ) => Future.a<bool>(promise => {
       var ch = new Action(() => {
         beforePurchase?.Invoke();
@@ -267,7 +267,7 @@ namespace Assets.Code.Init {
     });
 
     static void buyNoAds(
-      ITLPSupportedIAB iab, bool useParentalGate, LORVARELAnalytics analytics, ScreenController sc, NoAdsIAP noAds, ScreensBinding.Init screens, DialogFactory factory
+      ITLPSupportedIAB iab, bool useParentalGate, TLPAnalytics analytics, ScreenController sc, NoAdsIAP noAds, ScreensBinding.Init screens, DialogFactory factory
     ) {
       PurchasesInitPart.purchaseItem(
         sc, useParentalGate, analytics, iab, noAds, screens, factory

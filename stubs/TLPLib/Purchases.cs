@@ -12,7 +12,7 @@ namespace com.beltelor.TLPGame.Analytics {
   public sealed record AE_UIButtonClick(string button, string context = null) : AnalyticsEvent;
   public sealed record AE_IAPPurchase(string iapId, bool success) : AnalyticsEvent;
 
-  public class LORVARELAnalytics {
+  public class TLPAnalytics {
     public readonly List<AnalyticsEvent> reported = new();
     public void report(AnalyticsEvent e) { reported.Add(e); Console.WriteLine($"  analytics: {e}"); }
   }
