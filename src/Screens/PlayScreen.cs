@@ -505,11 +505,11 @@ namespace Assets.Code.Screens
           // at high velocities. Unity bug: 740699
           const bool hack740699Enabled = true;
           if (hack740699Enabled) {
-            var rbs2 = Enumerable.Range(0, SceneManager.sceneCount) // no SM.scenes in Unit export
+            var rbs = Enumerable.Range(0, SceneManager.sceneCount) // no SM.scenes in Unit export
               .Select(SceneManager.GetSceneAt)
               .SelectMany(s => s.findObjectsOfTypeAll<Rigidbody2D>());
 
-            foreach (var rb in rbs2) {
+            foreach (var rb in rbs) {
               rb.interpolation = RigidbodyInterpolation2D.Interpolate;
             }
           }
@@ -787,11 +787,11 @@ namespace Assets.Code.Screens
           ).voidFold(lose, tpl => {
             var (popupFuture, pos) = tpl;
             car.body.gameObject.SetActive(false);
-            setChase((Vector3)pos, 1f, world.initialCameraZoom);
+            setChase((Vector3)pos, REVIVE_CAMERA_TWEEN_DURATION, world.initialCameraZoom);
             stopTimeRevive.active = true;
 
             popupFuture.onComplete(revived => {
-              if (revived) continueGame((Vector3) pos);
+              if (revived) continueGame(pos);
               else lose();
               stopTimeRevive.active = false;
             });
