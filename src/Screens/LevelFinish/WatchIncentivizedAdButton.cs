@@ -45,8 +45,7 @@ namespace Assets.Code.Screens.LevelFinish {
                 var shakeRight = transform.DORotate(Vector3.forward* amplitude, 0.05f).SetLoops(4, LoopType.Yoyo).SetEase(Ease.InOutQuad);
                 var middlePoint = transform.DORotate(Vector3.zero, 0.05f).SetEase(Ease.OutQuad);
 
-                var sequence = DOTween.Sequence().Append(shakeLeft).Append(shakeRight).Append(middlePoint).AppendInterval(1).SetLoops(loops).SetDelay(delay).Pause();
-                return sequence;
+                return DOTween.Sequence().Append(shakeLeft).Append(shakeRight).Append(middlePoint).AppendInterval(1).SetLoops(loops).SetDelay(delay).Pause();
             }
 
             public bool adCooldownFinished => cooldown.cooldownFinished;
